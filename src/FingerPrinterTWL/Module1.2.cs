@@ -1,0 +1,595 @@
+using System;
+using System.Reflection;
+using System.IO;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.Security.Cryptography;
+
+
+namespace FingerPrinterTWL
+{
+	unsafe internal partial class Module1
+	{
+		internal static void usage ()
+		{
+			string usagemessage = null;
+			usagemessage =
+				  "Usage:\n"
+				+ "FingerprintTWL.exe input_rom output_rom fingerprint [options]\n\n"
+				+ "options:\n"
+				+ "-a : register fingerprint as ASCII charactors.(Default)\n"
+				+ "-b : regsiter fingerprint as hexadicimal binaries.\n"
+				+ "-s : output the ROM as SRL format.(Default)\n"
+				+ "-t : output the ROM as TAD format.\n"
+				+ "-f : Force to overwrite the fingerprint to the already fingerprinted ROM.\n"
+				+ "-c : Fingerprint check mode. Typing \"output_rom\" and \"fingerprint\" is unnecessary.\n"
+				+ "-g : GUI mode. Other options are ignored.\n"
+				+ "-h : display this usage.\n"
+				;
+			Console.WriteLine ("{0}", usagemessage);
+		}
+
+		/// <summary>
+		/// Builds a zero-filled buffer of exactly len bytes. It copies the low byte of each char,
+		/// cuts text longer than len, and pads shorter text with zeros. For example, "AB" with len
+		/// 4 gives 41 42 00 00.
+		/// </summary>
+		internal static byte[] TransStringToBytes (string src, int len)
+		{
+			int ii;
+			byte []dest = null;
+
+			dest = new byte[len];
+			for (ii = 0; ii < len; ii++)
+			{
+				dest[ii] = 0x0;
+			}
+			int wLen;
+			if (len < (int)src.Length)
+			{
+				wLen = len;
+			}
+			else
+			{
+				wLen = (int)src.Length;
+			}
+			for (ii = 0; ii < (int)src.Length; ii++)
+			{
+				if (ii < len)
+				{
+					dest[ii] = (byte)src[ii];
+				}
+			}
+			{	
+				byte[] ret =  dest;
+				return ret;
+			}
+		}
+
+		/// <summary>
+		/// Parses two-digit hex pairs and skips spaces between them. It stops once len bytes are
+		/// filled, and unfilled bytes stay zero. For example, "6B 0a" with len 3 gives 6B 0A 00. A
+		/// non-hex pair throws from byte.Parse.
+		/// </summary>
+		internal static byte[] TransHexStringToBytes (string src, int len)
+		{
+			int ii, jj;
+			byte []dest = null;
+
+			dest = new byte[len];
+			for (ii = 0; ii < len; ii++)
+			{
+				dest[ii] = 0x0;
+			}
+			jj = 0;
+
+			ii = 0;
+			while (ii < (int)src.Length)
+			{
+				if (src[ii] == ' ')
+				{
+					ii += 1;
+				}
+				else
+				{
+					if (src[ii] != ' ' && jj < len)
+					{
+						// Keeps Substring(ii, 2) from running past the end when a lone digit is
+						// left over.
+						if (ii + 1 >= src.Length)
+						{
+							throw new Exception ("One hexadecimal number must be expressed by 2 charactors, for example \"6B\".");
+						}
+						dest[jj] = byte.Parse (src.Substring (ii, 2), System.Globalization.NumberStyles.HexNumber);
+						jj += 1;
+						ii += 2;
+					}
+					else
+					{
+						break;
+					}
+
+				}
+			}
+			{
+				byte[] ret = dest;
+				return ret;
+			}
+		}
+
+		/// <summary>
+		/// Writes 16 bytes per line, separated by spaces, and ends every 16th byte with CRLF.
+		/// </summary>
+		internal static string TransBytesToHexString (byte[] bytes)
+		{
+			string hexstr = null;
+
+
+			hexstr = "";
+			for (int ii = 0; ii < (int)bytes.Length; ii++)
+			{
+				byte byt = bytes[ii];
+				hexstr += String.Format ("{0:X02}", (sbyte)byt);
+				if ( ((ii + 1) % 16) != 0)
+				{
+					hexstr += " ";
+				}
+				else
+				{
+					hexstr += "\r\n";
+				}
+			}
+			return hexstr;
+		}
+
+		internal static string OpenFileUsingDialog (string defdir, string filter)
+		{
+			OpenFileDialog ofd = null;
+			ofd = new OpenFileDialog ();
+
+			// Falls back to the Desktop when no directory is given or it no longer exists.
+			if (String.IsNullOrEmpty (defdir) == true || Directory.Exists (defdir) != true)
+			{
+				ofd.InitialDirectory = Environment.GetFolderPath (Environment.SpecialFolder.Desktop);
+			}
+			else
+			{
+				ofd.InitialDirectory = defdir;
+			}
+			ofd.Filter = filter;
+			ofd.FilterIndex = 1;
+			ofd.RestoreDirectory = true;
+			{
+				string fileName;
+				if (ofd.ShowDialog () != DialogResult.OK)
+				{
+					// A null return means the user cancelled.
+					fileName = null;
+				}
+				else
+				{
+					fileName = String.Copy (ofd.FileName);
+				}
+				return fileName;
+			}
+		}
+
+		internal static string SaveFileUsingDialog (string defdir, string filter, string extension)
+		{
+			string savefile;
+			savefile = SaveFileUsingDialog (defdir , null, filter, extension);
+			return savefile;
+		}
+		internal static string SaveFileUsingDialog (string defdir, string defname, string filter, string extension)
+		{
+			SaveFileDialog sfd = null;
+			string saveName = null;
+
+			sfd = new SaveFileDialog ();
+
+			if (String.IsNullOrEmpty (defdir) == true || Directory.Exists (defdir) != true)
+			{
+				sfd.InitialDirectory = Environment.GetFolderPath (Environment.SpecialFolder.Desktop);
+			}
+			else
+			{
+				sfd.InitialDirectory = defdir;
+			}
+
+			sfd.Filter = filter;
+			sfd.FilterIndex = 1;
+			sfd.RestoreDirectory = true;
+
+			if (defname != null)
+			{
+				sfd.FileName = defname;
+			}
+			{
+				if (sfd.ShowDialog () != DialogResult.OK)
+				{
+					return null;
+				}
+				saveName = sfd.FileName;
+				// The extension is appended only when the chosen name lacks it, and the match
+				// ignores case. For example, "rom.SRL" with ".srl" is kept as is.
+				if ((String.IsNullOrEmpty (extension) == false) && (sfd.FileName.ToLower ().EndsWith (extension.ToLower ()) != true))
+				{
+					saveName += extension;
+				}
+				return saveName;
+			}
+		}
+
+		/// <summary>
+		/// make_tad.exeにオプションを与えて実行します。
+		/// リターンしたとき、make_tad.exeはリターンした時にはすでに終了しています。
+		/// </summary>
+		internal static void makeTad (string maketad_path, string srlpath, string tadpath)
+		{
+			ProcessStartInfo psInfo = null;
+			string proc_stderr = null;
+			Process proc = null;
+			proc_stderr = null;
+			psInfo = new ProcessStartInfo ();
+
+			/*
+			 * 以下、環境設定に関する記述
+			 * （実行ファイルの名前、実行時オプションの設定、プロセス起動の設定など）
+			 */
+			psInfo.FileName = maketad_path;
+			// Both paths are quoted so that paths containing spaces reach make_tad as single
+			// arguments.
+			psInfo.Arguments = "\"" + srlpath + "\" -o \"" + tadpath + "\"";
+
+			psInfo.CreateNoWindow = true;
+			psInfo.UseShellExecute = false;
+			psInfo.RedirectStandardError = true;
+			proc = Process.Start (psInfo);
+			// ReadToEnd blocks until make_tad closes its error stream. Any text on that stream at
+			// all is treated as a failed conversion.
+			proc_stderr = proc.StandardError.ReadToEnd ();
+			proc_stderr.Replace ('\r', '\n');
+			Console.WriteLine ("{0}", proc_stderr);
+			if (proc_stderr != "")
+			{
+				throw new Exception ("Failed to transform SRL to TAD.");
+			}
+			Console.WriteLine ("Succeeded to transform.");
+		}
+
+		/// <summary>
+		/// Finds the first argument that starts with '-'. It returns that option letter if it
+		/// appears in condition. It returns 0 for an unknown letter or a missing required argument,
+		/// and -1 when no option is left. The option, and its argument when the letter is followed
+		/// by ':' in condition, are removed from args, so repeated calls step through the options.
+		/// </summary>
+		internal static sbyte getopt (ref string[] args, string condition, ref string optarg)
+		{
+			int ii, opt_index;
+			string arg_str = null;
+			sbyte opt_ret = 0;
+			
+			optarg = null;
+			opt_index = 0;
+			for (ii = 0; ii < args.Length; ii++)
+			{
+				arg_str = args[ii];
+				
+				if (arg_str.StartsWith ("-") && arg_str.Length >= 2)
+				{
+					opt_index = condition.IndexOf (arg_str[1]);
+					if (opt_index >= 0)
+					{
+						opt_ret = (sbyte)condition[opt_index];
+					}
+					break;
+				}
+				else
+				{
+					continue;
+				}
+			}
+			// opt_index stays 0 when no dash argument was found. In that case ii reaching
+			// args.Length is what signals the end.
+			if (opt_index < 0)
+			{
+				return 0;
+			}
+			else if (ii == args.Length)
+			{
+				return -1;
+			}
+			else
+			{
+				if (opt_index + 1 < condition.Length
+					&& condition[opt_index + 1] == ':')
+				{
+					if (ii + 1 < args.Length
+						&& (args[ii + 1].StartsWith ("-") != true))
+					{
+						optarg = String.Copy (args[ii + 1]);
+						// The argument is removed before the option so that index ii still points
+						// at the option for the next shrink.
+						shrinkArgs (ref args, ii + 1);
+					}
+					else
+					{
+						/* If option required argument, but its argument does not exist. */
+						return 0;
+					}
+				}
+				shrinkArgs (ref args, ii);
+				return opt_ret;
+			}
+		}
+
+		/// <summary>
+		/// After option is gotten, first option byte becomes unnecessary to be checked, so this
+		/// function shrinks argsument array and become more comfortable to handle.
+		/// </summary>
+		/// <param name="args">Argument array.</param>
+		/// <param name="index">First option is the "index." One to two bytes depideng on
+		/// whether required argument.
+		/// To shrink the argument array, "index" becomes deleted
+		/// along with option required argument.</param>
+		internal static void shrinkArgs (ref string[] args, int index)
+		{
+			// Shifts later entries down over index, then drops the last slot, so the array shrinks
+			// by exactly one.
+			for (int ii = index + 1; ii < args.Length; ii++)
+			{
+				args[ii - 1] = args[ii];
+			}
+			Array.Resize<string> (ref args, args.Length - 1);
+		}
+
+		[STAThread]
+		internal static int main (string[] args)
+		{
+			int returnValue = 0;
+
+			string[] pt_args = args;
+
+			int i = 0;
+			string pt_arg = null;
+			for (i = 0; i < (int)pt_args.Length; i++)
+			{
+				pt_arg = pt_args[i];
+				// Any dash argument containing 'g' switches to the window, and this is checked
+				// before other parsing. That is why all other options are ignored in GUI mode.
+				if (pt_arg.StartsWith ("-") && pt_arg.IndexOf ('g') >= 0)
+				{
+					setpath ();
+					Application.EnableVisualStyles ();
+					Application.SetCompatibleTextRenderingDefault (false);
+					Application.Run (new FingerPrinterTWL.Form1 ());
+					return 0;
+				}
+			}
+			// With no arguments the window also opens, but without setpath.
+			if (args.Length == 0)
+			{
+				Application.EnableVisualStyles ();
+				Application.SetCompatibleTextRenderingDefault (false);
+				Application.Run (new FingerPrinterTWL.Form1 ());
+			}
+			else
+			{
+				setpath ();
+				try
+				{
+					fingerprintConsole (args);
+				}
+				catch (Exception ee)
+				{
+					Console.WriteLine (ee.Message);
+					return -1;
+				}
+			}
+			return returnValue;
+		}
+
+		internal static void setpath ()
+		{
+			// パスの取得
+			string exePath = null;
+			// PATH is replaced, not extended, with the executable's folder. After this, DLLs load
+			// from beside the executable or from the system folders.
+			exePath = Path.GetDirectoryName (Assembly.GetEntryAssembly ().Location);
+			// 環境変数PATHを設定
+			Environment.SetEnvironmentVariable ("PATH", exePath);
+		}
+
+		/// <summary>
+		/// Acquire contents count and etc. decrypting TMD.
+		/// </summary>
+		/// <param name="tmd">TMD data.</param>
+		/// <returns> Contents count, IDs, hash values... </returns>
+		internal static rcContentsInfo[] readContentsInfo (byte[] tmd)
+		{
+			ushort ii;
+			rcContentsInfo[] cntsInfo = null;
+			// TMD fields are big-endian. The content count sits at 478, and 36-byte records start
+			// at 484. For example, record 2 begins at 484 + 72 = 556, holding cid at +0, idx at
+			// +4, type at +6, size at +12, and a 20-byte hash at +16.
+			ushort cntsCount = reverseEndian (unpack16 (tmd, 478));
+			cntsInfo = new rcContentsInfo[cntsCount];
+
+			for (ii = 0; ii < cntsCount; ii++)
+			{
+				uint offset = (uint)ii * 36 + 484;
+
+				cntsInfo[ii] = new rcContentsInfo ();
+
+				cntsInfo[ii].cid = reverseEndian (unpack32 (tmd, (int)offset));
+				cntsInfo[ii].idx = reverseEndian (unpack16 (tmd, (int)offset + 4));
+				cntsInfo[ii].type = reverseEndian (unpack16 (tmd, (int)offset + 6));
+				cntsInfo[ii].size = reverseEndian (unpack32 (tmd, (int)offset + 12));
+				cntsInfo[ii].hash = subStr (tmd, (int)offset + 16, 20);
+
+			}
+			return cntsInfo;
+		}
+
+		/// <summary>
+		/// decrypt CBC mode.
+		/// Decryption of AES in a internal system library works.
+		/// </summary>
+		/// <param name="Key"> AES Key.</param>
+		/// <param name="IV"> Initial vector. </param>
+		/// <param name="cipherText"> Data to be decrypted. </param>
+		/// <returns>Decrypted data.</returns>
+		internal static byte[] decCBC (byte[] Key, byte[] IV, byte[] cipherText)
+		{
+			RijndaelManaged aesCnt1 = null;
+			CryptoStream cs1 = null;
+			MemoryStream msDecrypt1 = null;
+			ICryptoTransform decryptor11 = null;
+
+			cs1 = null;
+
+			if (cipherText == null || cipherText.Length <= 0)
+			{
+				throw new ArgumentNullException ("cipherText");
+			}
+			else if (Key == null || Key.Length <= 0)
+			{
+				throw new ArgumentNullException ("Key");
+			}
+			else if (IV == null || IV.Length <= 0)
+			{
+				throw new ArgumentNullException ("IV");
+			}
+			byte[] plainText = new byte[cipherText.Length];
+			try
+			{
+				aesCnt1 = new RijndaelManaged ();
+				aesCnt1.Mode = CipherMode.CBC;
+				aesCnt1.Key = Key;
+				aesCnt1.IV = IV;
+				// With Zeros padding nothing is stripped, so the plaintext keeps the ciphertext's
+				// length. The input is expected to be a whole number of 16-byte blocks.
+				aesCnt1.Padding = PaddingMode.Zeros;
+
+				decryptor11 = aesCnt1.CreateDecryptor (aesCnt1.Key, aesCnt1.IV);
+				msDecrypt1 = new MemoryStream (cipherText);
+				cs1 = new CryptoStream (msDecrypt1, decryptor11, CryptoStreamMode.Read);
+				cs1.Read (plainText, 0, cipherText.Length);
+			}
+			finally 
+			{
+				if (cs1 != null)
+				{
+					cs1.Close ();
+				}
+
+				if (msDecrypt1 != null)
+				{
+					msDecrypt1.Close ();
+				}
+
+				if (aesCnt1 != null)
+				{
+					aesCnt1.Clear ();
+				}
+			}
+			return plainText;
+
+		}
+
+
+		/// <summary>
+		/// Getting part of bytes.
+		/// </summary>
+		/// <param name="bytes"> Data to be gotten.</param>
+		/// <param name="offset"> The beggining offset of getting data.</param>
+		/// <param name="size"> Data size to be gotten.</param>
+		/// <returns> Data string.</returns>
+		internal static byte[] subStr (byte[] bytes, int offset, int size)
+		{
+			byte[] ret = null;
+			ret = new byte[size];
+			Array.Copy (bytes, offset, ret, 0, size);
+			return ret;
+		}
+
+		internal static uint reverseEndian (uint v)
+		{
+			uint ret;
+			// Swaps byte order. For example, 0x12345678 becomes 0x78563412.
+			ret = ((v << 24) | ((v << 8) & 0x00FF0000) | ((v >> 8) & 0x0000FF00) | (v >> 24));
+			return ret;
+		}
+
+		internal static ushort reverseEndian (ushort v)
+		{
+			ushort ret;
+			ret = (ushort)((v << 8) | (v >> 8));
+			return ret;
+		}
+
+		internal static byte[] pack32 (uint v)
+		{
+			byte[] ret = null;
+			ret = new byte[4];
+			// Packs little-endian. For example, 0x12345678 becomes 78 56 34 12.
+			ret[0] = (byte)(v & 0x000000FF);
+			ret[1] = (byte)((v >> 8) & 0x000000FF);
+			ret[2] = (byte)((v >> 16) & 0x000000FF);
+			ret[3] = (byte)((v >> 24) & 0x000000FF);
+			return ret;
+		}
+		internal static byte[] pack16 (ushort v)
+		{
+			byte[] ret = null;
+			ret = new byte[2];
+			ret[0] = (byte)(v & 0x000000FF);
+			ret[1] = (byte)(v >> 8);
+			return ret;
+		}
+
+		/// <summary>
+		/// As the define rounds up only in 2^n, this function rounds up to any align value.
+		/// </summary>
+		/// <param name="v">Value to be rounded up.</param>
+		/// <param name="align">Align value.</param>
+		/// <returns>Rounded-up value.</returns>
+		internal static uint roundUp (uint v, uint align)
+		{
+			uint ret;
+			// Rounds up to the next multiple of align, and align must be non-zero. For example,
+			// roundUp(10, 16) = 16 and roundUp(32, 16) = 32.
+			ret = (((v + align - 1) / align) * align);
+			return ret;
+		}
+
+		/// <summary>
+		/// As the define rounds up only in 2^n, this function rounds up to any align value.
+		/// </summary>
+		/// <param name="v">Value to be rounded up.</param>
+		/// <param name="align">Align value.</param>
+		/// <returns>Rounded-up value.</returns>
+		internal static ushort roundUp (ushort v, ushort align)
+		{
+			ushort ret;
+			ret = (ushort)(((v + align - 1) / align) * align);
+			return ret;
+		}
+
+		/// <summary>
+		/// Resized data size increasing.
+		/// </summary>
+		/// <param name="org">Original data.</param>
+		/// <param name="difSize">Resized difference byte count.</param>
+		/// <returns> Resized byte array </returns>
+		internal static byte[] resizeBytes (byte[] org, int difSize)
+		{
+			byte[] ret = null;
+			// The added bytes are zero. difSize must not be negative, or the copy of the whole
+			// original would not fit.
+			ret = new byte[org.Length + difSize];
+			Array.Copy (org, 0, ret, 0, org.Length);
+			return ret;
+		}
+	}
+}
