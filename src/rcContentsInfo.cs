@@ -20,21 +20,25 @@ internal class rcContentsInfo
     public UInt32 cid
     {
         get { return h_cid; }
+        set { h_cid = value; }
     }
 
     public UInt16 idx
     {
         get { return h_idx; }
+        set { h_idx = value; }
     }
 
     public UInt16 type
     {
         get { return h_type; }
+        set { h_type = value; }
     }
 
     public UInt32 size
     {
         get { return h_size; }
+        set { h_size = value; }
     }
 
     //ハッシュ値はコピーを返す

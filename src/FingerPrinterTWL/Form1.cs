@@ -12,5 +12,17 @@ namespace FingerPrinterTWL
         //==================================================
         //読み込んだROMデータ
         Byte[] srlbin = null;
+
+        //==================================================
+        //入力した指紋をヘッダに書き込み、署名し直す
+        private void fingerprintRomHeader()
+        {
+            Byte[] fp;
+            if (rHex.Checked)
+                fp = Module1.TransHexStringToBytes(tboxFP.Text, 32);
+            else
+                fp = Module1.TransStringToBytes(tboxFP.Text, 32);
+            Module1.RegisterFingerprint(rh, fp);
+        }
     }
 }

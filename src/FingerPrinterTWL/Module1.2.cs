@@ -257,6 +257,16 @@ namespace FingerPrinterTWL
 			Console.WriteLine ("Succeeded to transform.");
 		}
 
+		internal static void fingerprintConsole (string[] args)
+		{
+			throw new NotImplementedException ("Console mode: issue 4.");
+		}
+
+		internal static int splitTad (string tadpath, string srlpath)
+		{
+			throw new NotImplementedException ("Reading TAD files: issue 3.");
+		}
+
 		/// <summary>
 		/// Finds the first argument that starts with '-'. It returns that option letter if it
 		/// appears in condition. It returns 0 for an unknown letter or a missing required argument,
@@ -344,7 +354,7 @@ namespace FingerPrinterTWL
 		}
 
 		[STAThread]
-		internal static int main (string[] args)
+		internal static int Main (string[] args)
 		{
 			int returnValue = 0;
 
