@@ -375,24 +375,9 @@ namespace FingerPrinterTWL
         //==================================================
         private void commonOpenRom(String srcpath)
         {
-            String tmppath = null;
             FormCheck cb = null;
             
-            //SRLならROM Dataへ。TADなら一時SRLを経由してからROM Dataへ
-            if (Path.GetExtension(srcpath).ToUpper().Equals(".TAD"))
-            {
-                Console.WriteLine("*** Transform TAD => SRL ***");
-                DateTime dt = DateTime.Now;
-                tmppath = ".\\tmp"+dt.ToString("yyyyMMddHHmmss")+".srl";
-                if(Module1.splitTad(srcpath, tmppath)<0)
-                    throw new Exception("Failed to transform TAD => SRL.");
-                srlbin = Module1.ReadBin(tmppath);
-                File.Delete(tmppath);
-            }
-            else
-            {
-                srlbin = Module1.ReadBin(srcpath);
-            }
+            srlbin = Module1.ReadRom(srcpath);
 
             Module1.memset(rh, 0, 16384);
             Module1.ExtractRomHeader(srlbin, rh);
@@ -414,8 +399,6 @@ namespace FingerPrinterTWL
         {
             String toolDir, makeTadPath, srcpath;
 
-            String tmppath = null;
-
             toolDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             if (!toolDir.EndsWith("\\"))
                 toolDir = toolDir + "\\";
@@ -433,12 +416,7 @@ namespace FingerPrinterTWL
 
             if (rTad.Checked)
             {
-                Console.WriteLine("*** Transform SRL => TAD ***");
-                DateTime dt = DateTime.Now;
-                tmppath = ".\\tmp" + dt.ToString("yyyyMMddHHmmss") + ".srl";
-                Module1.WriteBin(tmppath, srlbin);
-                Module1.makeTad(makeTadPath, tmppath, dstpath);
-                File.Delete(tmppath);
+                Module1.WriteTad(makeTadPath, srlbin, dstpath);
             }
             else
             {

@@ -257,14 +257,169 @@ namespace FingerPrinterTWL
 			Console.WriteLine ("Succeeded to transform.");
 		}
 
-		internal static void fingerprintConsole (string[] args)
+		/// <summary>
+		/// Reads a ROM file: an SRL as it is, a TAD through a temporary SRL.
+		/// </summary>
+		internal static byte[] ReadRom (string srcpath)
 		{
-			throw new NotImplementedException ("Console mode: issue 4.");
+			String tmppath = null;
+			byte[] srlbin = null;
+
+			//SRLならROM Dataへ。TADなら一時SRLを経由してからROM Dataへ
+			if (Path.GetExtension(srcpath).ToUpper().Equals(".TAD"))
+			{
+				Console.WriteLine("*** Transform TAD => SRL ***");
+				DateTime dt = DateTime.Now;
+				tmppath = ".\\tmp"+dt.ToString("yyyyMMddHHmmss")+".srl";
+				if(Module1.splitTad(srcpath, tmppath)<0)
+					throw new Exception("Failed to transform TAD => SRL.");
+				srlbin = Module1.ReadBin(tmppath);
+				File.Delete(tmppath);
+			}
+			else
+			{
+				srlbin = Module1.ReadBin(srcpath);
+			}
+			return srlbin;
 		}
 
+		/// <summary>
+		/// Writes an SRL image as a TAD, through a temporary SRL that maketad.exe converts.
+		/// </summary>
+		internal static void WriteTad (string makeTadPath, byte[] srlbin, string dstpath)
+		{
+			String tmppath = null;
+
+			Console.WriteLine("*** Transform SRL => TAD ***");
+			DateTime dt = DateTime.Now;
+			tmppath = ".\\tmp" + dt.ToString("yyyyMMddHHmmss") + ".srl";
+			Module1.WriteBin(tmppath, srlbin);
+			Module1.makeTad(makeTadPath, tmppath, dstpath);
+			File.Delete(tmppath);
+		}
+
+		/// <summary>
+		/// The console mode, as usage() describes it. Options may stand anywhere among the
+		/// arguments; the rest are input_rom, output_rom and fingerprint.
+		/// </summary>
+		internal static void fingerprintConsole (string[] args)
+		{
+			string optarg = null;
+			sbyte opt;
+			bool isHex = false, isTad = false, isForce = false, isCheck = false;
+
+			while ((opt = getopt (ref args, "abstfch", ref optarg)) != -1)
+			{
+				switch ((char)opt)
+				{
+					case 'a': isHex = false; break;
+					case 'b': isHex = true; break;
+					case 's': isTad = false; break;
+					case 't': isTad = true; break;
+					case 'f': isForce = true; break;
+					case 'c': isCheck = true; break;
+					case 'h': usage (); return;
+					default:
+						usage ();
+						throw new Exception ("Unknown option.");
+				}
+			}
+			if (args.Length < (isCheck ? 1 : 3))
+			{
+				usage ();
+				throw new Exception ("Too few arguments.");
+			}
+
+			byte[] srlbin = ReadRom (args[0]);
+			ROM_Header* rh = (ROM_Header*)@new (16384);
+			try
+			{
+				ExtractRomHeader (srlbin, rh);
+				AuthenticateRomHeader (rh);
+
+				byte[] registered = subStr (srlbin, 352, 32);
+				bool isRegistered = Array.Exists (registered, b => b != 0);
+				if (isCheck)
+				{
+					if (isRegistered)
+					{
+						Console.WriteLine ("ASCII Characters:\n{0}\n", TransBytesToString (registered));
+						Console.WriteLine ("Hexadecimal Numbers:\n{0}", TransBytesToHexString (registered));
+					}
+					else
+					{
+						Console.WriteLine ("No fingerprint is registered in the ROM.");
+					}
+					return;
+				}
+				if (isRegistered && !isForce)
+				{
+					throw new Exception ("The fingerprint has been registered in the ROM already. Use -f to overwrite it.");
+				}
+				if (isTad && (((*(int*)((Byte*)rh + 564)) & 4) == 0))
+				{
+					throw new Exception ("Cannot make TAD file from the software intended for Game Card.");
+				}
+
+				RegisterFingerprint (rh, isHex ? TransHexStringToBytes (args[2], 32) : TransStringToBytes (args[2], 32));
+				OverwriteRomHeader (srlbin, rh);
+				if (isTad)
+				{
+					WriteTad (Path.Combine (Path.GetDirectoryName (Assembly.GetEntryAssembly ().Location), "maketad.exe"), srlbin, args[1]);
+				}
+				else
+				{
+					WriteBin (args[1], srlbin);
+				}
+				Console.WriteLine ("Succeeded to fingerprint.");
+			}
+			finally
+			{
+				delete (rh);
+			}
+		}
+
+		/// <summary>
+		/// Decrypts content 0 of a TAD and writes it as an SRL. The TAD's header and sections are
+		/// big-endian; the sections follow the 32-byte header in the order certificate chain, CRL,
+		/// ticket, TMD, content and meta, each at a multiple of 64.
+		/// </summary>
+		/// <returns>0, or -1 when the file is no TAD or the content's hash does not match.</returns>
 		internal static int splitTad (string tadpath, string srlpath)
 		{
-			throw new NotImplementedException ("Reading TAD files: issue 3.");
+			byte[] tad = ReadBin (tadpath);
+			if (tad.Length < 32 || reverseEndian (unpack32 (tad, 0)) != 32 || reverseEndian (unpack16 (tad, 4)) != 0x4973)
+			{
+				return -1;
+			}
+			uint[] sizes = new uint[6];
+			uint[] offsets = new uint[6];
+			uint offset = 32;
+			for (int ii = 0; ii < 6; ii++)
+			{
+				sizes[ii] = reverseEndian (unpack32 (tad, 8 + ii * 4));
+				offsets[ii] = roundUp (offset, 64);
+				offset = offsets[ii] + sizes[ii];
+			}
+			byte[] ticket = subStr (tad, (int)offsets[2], (int)sizes[2]);
+			byte[] tmd = subStr (tad, (int)offsets[3], (int)sizes[3]);
+
+			// The title key's IV is the title ID; the content's is its index, big-endian.
+			byte[] titleKey = decCBC (commonKey, resizeBytes (subStr (ticket, 0x1DC, 8), 8), subStr (ticket, 0x1BF, 16));
+			rcContentsInfo info = readContentsInfo (tmd)[0];
+			byte[] cipher = subStr (tad, (int)offsets[4], (int)roundUp (info.size, 16));
+			byte[] srl = subStr (decCBC (titleKey, resizeBytes (pack16 (reverseEndian (info.idx)), 14), cipher), 0, (int)info.size);
+
+			byte[] hash = SHA1.Create ().ComputeHash (srl);
+			fixed (byte* calc = hash, expected = info.hash)
+			{
+				if (memcmp (calc, expected, 20) != 0)
+				{
+					return -1;
+				}
+			}
+			WriteBin (srlpath, srl);
+			return 0;
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Numerics;
@@ -9,10 +10,14 @@ using System.Threading;
 using FingerPrinterTWL;
 using Xunit;
 
-// Makes signed SRL images and checks outputs, with the stand-in key but none of the program's code.
+// Test helpers. Signed SRL images are made and checked with the stand-in key alone, not the
+// program's code; the window and the console mode run as the program runs them.
 internal static class Rom
 {
     private static readonly Random random = new Random();
+
+    /// Where the build put FingerprintTWL.exe with libacsign.so and maketad.exe.
+    public static readonly string ProgramDir = Path.GetDirectoryName(typeof(Module1).Assembly.Location);
 
     private static BigInteger Number(byte[] bigEndian)
     {
@@ -104,6 +109,24 @@ internal static class Rom
         Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "The window did not return; is a message box open?");
         if (error != null)
             ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    /// Runs the program's console mode in dir, as a user would: mono FingerprintTWL.exe args.
+    public static int Run(string dir, out string output, params string[] args)
+    {
+        ProcessStartInfo psInfo = new ProcessStartInfo("mono");
+        psInfo.Arguments = "\"" + Path.Combine(ProgramDir, "FingerprintTWL.exe") + "\" \""
+            + string.Join("\" \"", args) + "\"";
+        psInfo.WorkingDirectory = dir;
+        psInfo.UseShellExecute = false;
+        psInfo.RedirectStandardOutput = true;
+        psInfo.RedirectStandardError = true;
+        using (Process proc = Process.Start(psInfo))
+        {
+            output = proc.StandardOutput.ReadToEnd() + proc.StandardError.ReadToEnd();
+            proc.WaitForExit();
+            return proc.ExitCode;
+        }
     }
 
     /// Calls a private method of a form, throwing what it throws.
