@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using Xunit;
 
-public class ConsoleTests
+public class ConsoleTests : InTempDir
 {
-    private readonly string dir = Rom.TempDir();
-
     [Theory]
     [InlineData(new byte[] { 0x41, 0x42, 0x20, 0x43, 0x44 }, "in.srl", "out.srl", "AB CD")]
     [InlineData(new byte[] { 0x5A, 0x6B, 0x78 }, "-b", "in.srl", "out.srl", "5A 6B 78")]

@@ -86,13 +86,6 @@ internal static class Rom
         return ret;
     }
 
-    public static string TempDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "fptwl-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     /// Runs a window test on a thread of its own, as the program's window runs on its STA thread.
     public static void OnUiThread(Action action)
     {
@@ -146,5 +139,21 @@ internal static class Rom
     public static T Field<T>(object form, string name)
     {
         return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+    }
+}
+
+/// Each test works in a folder of its own, removed afterwards.
+public abstract class InTempDir : IDisposable
+{
+    protected readonly string dir = Path.Combine(Path.GetTempPath(), "fptwl-" + Guid.NewGuid().ToString("N"));
+
+    protected InTempDir()
+    {
+        Directory.CreateDirectory(dir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(dir, true);
     }
 }

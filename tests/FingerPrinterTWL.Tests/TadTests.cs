@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using FingerPrinterTWL;
 using Xunit;
 
-public class TadTests
+public class TadTests : InTempDir
 {
-    private readonly string dir = Rom.TempDir();
-
     private string MakeTad(byte[] srl)
     {
         string src = Rom.Write(dir, "in.srl", srl), tad = Path.Combine(dir, "in.tad");

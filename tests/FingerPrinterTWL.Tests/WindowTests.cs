@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using FingerPrinterTWL;
 using Xunit;
 
-public class WindowTests
+public class WindowTests : InTempDir
 {
-    private readonly string dir = Rom.TempDir();
-
     [Fact]
     public void DroppedSrlShowsItsPathAndTheRegisteredFingerprint()
     {
