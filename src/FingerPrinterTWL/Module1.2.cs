@@ -248,6 +248,7 @@ namespace FingerPrinterTWL
 			// ReadToEnd blocks until make_tad closes its error stream. Any text on that stream at
 			// all is treated as a failed conversion.
 			proc_stderr = proc.StandardError.ReadToEnd ();
+			proc.Dispose ();
 			proc_stderr.Replace ('\r', '\n');
 			Console.WriteLine ("{0}", proc_stderr);
 			if (proc_stderr != "")
