@@ -44,26 +44,14 @@ namespace FingerPrinterTWL
 			{
 				dest[ii] = 0x0;
 			}
-			int wLen;
-			if (len < (int)src.Length)
-			{
-				wLen = len;
-			}
-			else
-			{
-				wLen = (int)src.Length;
-			}
-			for (ii = 0; ii < (int)src.Length; ii++)
+			for (ii = 0; ii < src.Length; ii++)
 			{
 				if (ii < len)
 				{
 					dest[ii] = (byte)src[ii];
 				}
 			}
-			{	
-				byte[] ret =  dest;
-				return ret;
-			}
+			return dest;
 		}
 
 		/// <summary>
@@ -84,7 +72,7 @@ namespace FingerPrinterTWL
 			jj = 0;
 
 			ii = 0;
-			while (ii < (int)src.Length)
+			while (ii < src.Length)
 			{
 				if (src[ii] == ' ')
 				{
@@ -111,10 +99,7 @@ namespace FingerPrinterTWL
 
 				}
 			}
-			{
-				byte[] ret = dest;
-				return ret;
-			}
+			return dest;
 		}
 
 		/// <summary>
@@ -122,14 +107,11 @@ namespace FingerPrinterTWL
 		/// </summary>
 		internal static string TransBytesToHexString (byte[] bytes)
 		{
-			string hexstr = null;
+			string hexstr = "";
 
-
-			hexstr = "";
-			for (int ii = 0; ii < (int)bytes.Length; ii++)
+			for (int ii = 0; ii < bytes.Length; ii++)
 			{
-				byte byt = bytes[ii];
-				hexstr += String.Format ("{0:X02}", (sbyte)byt);
+				hexstr += String.Format ("{0:X02}", bytes[ii]);
 				if ( ((ii + 1) % 16) != 0)
 				{
 					hexstr += " ";
@@ -168,7 +150,7 @@ namespace FingerPrinterTWL
 				}
 				else
 				{
-					fileName = String.Copy (ofd.FileName);
+					fileName = ofd.FileName;
 				}
 				return fileName;
 			}
@@ -176,9 +158,7 @@ namespace FingerPrinterTWL
 
 		internal static string SaveFileUsingDialog (string defdir, string filter, string extension)
 		{
-			string savefile;
-			savefile = SaveFileUsingDialog (defdir , null, filter, extension);
-			return savefile;
+			return SaveFileUsingDialog (defdir, null, filter, extension);
 		}
 		internal static string SaveFileUsingDialog (string defdir, string defname, string filter, string extension)
 		{
@@ -229,7 +209,6 @@ namespace FingerPrinterTWL
 			ProcessStartInfo psInfo = null;
 			string proc_stderr = null;
 			Process proc = null;
-			proc_stderr = null;
 			psInfo = new ProcessStartInfo ();
 
 			/*
@@ -473,7 +452,7 @@ namespace FingerPrinterTWL
 					if (ii + 1 < args.Length
 						&& (args[ii + 1].StartsWith ("-") != true))
 					{
-						optarg = String.Copy (args[ii + 1]);
+						optarg = args[ii + 1];
 						// The argument is removed before the option so that index ii still points
 						// at the option for the next shrink.
 						shrinkArgs (ref args, ii + 1);
@@ -512,18 +491,11 @@ namespace FingerPrinterTWL
 		[STAThread]
 		internal static int Main (string[] args)
 		{
-			int returnValue = 0;
-
-			string[] pt_args = args;
-
-			int i = 0;
-			string pt_arg = null;
-			for (i = 0; i < (int)pt_args.Length; i++)
+			for (int i = 0; i < args.Length; i++)
 			{
-				pt_arg = pt_args[i];
 				// Any dash argument containing 'g' switches to the window, and this is checked
 				// before other parsing. That is why all other options are ignored in GUI mode.
-				if (pt_arg.StartsWith ("-") && pt_arg.IndexOf ('g') >= 0)
+				if (args[i].StartsWith ("-") && args[i].IndexOf ('g') >= 0)
 				{
 					setpath ();
 					Application.EnableVisualStyles ();
@@ -552,7 +524,7 @@ namespace FingerPrinterTWL
 					return -1;
 				}
 			}
-			return returnValue;
+			return 0;
 		}
 
 		internal static void setpath ()
@@ -611,8 +583,6 @@ namespace FingerPrinterTWL
 			CryptoStream cs1 = null;
 			MemoryStream msDecrypt1 = null;
 			ICryptoTransform decryptor11 = null;
-
-			cs1 = null;
 
 			if (cipherText == null || cipherText.Length <= 0)
 			{
@@ -673,31 +643,25 @@ namespace FingerPrinterTWL
 		/// <returns> Data string.</returns>
 		internal static byte[] subStr (byte[] bytes, int offset, int size)
 		{
-			byte[] ret = null;
-			ret = new byte[size];
+			byte[] ret = new byte[size];
 			Array.Copy (bytes, offset, ret, 0, size);
 			return ret;
 		}
 
 		internal static uint reverseEndian (uint v)
 		{
-			uint ret;
 			// Swaps byte order. For example, 0x12345678 becomes 0x78563412.
-			ret = ((v << 24) | ((v << 8) & 0x00FF0000) | ((v >> 8) & 0x0000FF00) | (v >> 24));
-			return ret;
+			return ((v << 24) | ((v << 8) & 0x00FF0000) | ((v >> 8) & 0x0000FF00) | (v >> 24));
 		}
 
 		internal static ushort reverseEndian (ushort v)
 		{
-			ushort ret;
-			ret = (ushort)((v << 8) | (v >> 8));
-			return ret;
+			return (ushort)((v << 8) | (v >> 8));
 		}
 
 		internal static byte[] pack32 (uint v)
 		{
-			byte[] ret = null;
-			ret = new byte[4];
+			byte[] ret = new byte[4];
 			// Packs little-endian. For example, 0x12345678 becomes 78 56 34 12.
 			ret[0] = (byte)(v & 0x000000FF);
 			ret[1] = (byte)((v >> 8) & 0x000000FF);
@@ -707,8 +671,7 @@ namespace FingerPrinterTWL
 		}
 		internal static byte[] pack16 (ushort v)
 		{
-			byte[] ret = null;
-			ret = new byte[2];
+			byte[] ret = new byte[2];
 			ret[0] = (byte)(v & 0x000000FF);
 			ret[1] = (byte)(v >> 8);
 			return ret;
@@ -722,11 +685,9 @@ namespace FingerPrinterTWL
 		/// <returns>Rounded-up value.</returns>
 		internal static uint roundUp (uint v, uint align)
 		{
-			uint ret;
 			// Rounds up to the next multiple of align, and align must be non-zero. For example,
 			// roundUp(10, 16) = 16 and roundUp(32, 16) = 32.
-			ret = (((v + align - 1) / align) * align);
-			return ret;
+			return (((v + align - 1) / align) * align);
 		}
 
 		/// <summary>
@@ -737,9 +698,7 @@ namespace FingerPrinterTWL
 		/// <returns>Rounded-up value.</returns>
 		internal static ushort roundUp (ushort v, ushort align)
 		{
-			ushort ret;
-			ret = (ushort)(((v + align - 1) / align) * align);
-			return ret;
+			return (ushort)(((v + align - 1) / align) * align);
 		}
 
 		/// <summary>
@@ -750,10 +709,9 @@ namespace FingerPrinterTWL
 		/// <returns> Resized byte array </returns>
 		internal static byte[] resizeBytes (byte[] org, int difSize)
 		{
-			byte[] ret = null;
 			// The added bytes are zero. difSize must not be negative, or the copy of the whole
 			// original would not fit.
-			ret = new byte[org.Length + difSize];
+			byte[] ret = new byte[org.Length + difSize];
 			Array.Copy (org, 0, ret, 0, org.Length);
 			return ret;
 		}
