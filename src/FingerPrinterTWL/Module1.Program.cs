@@ -579,10 +579,10 @@ namespace FingerPrinterTWL
 		/// <returns>Decrypted data.</returns>
 		internal static byte[] decCBC (byte[] Key, byte[] IV, byte[] cipherText)
 		{
-			RijndaelManaged aesCnt1 = null;
-			CryptoStream cs1 = null;
-			MemoryStream msDecrypt1 = null;
-			ICryptoTransform decryptor11 = null;
+			RijndaelManaged aes = null;
+			CryptoStream cs = null;
+			MemoryStream msDecrypt = null;
+			ICryptoTransform decryptor = null;
 
 			if (cipherText == null || cipherText.Length <= 0)
 			{
@@ -599,34 +599,34 @@ namespace FingerPrinterTWL
 			byte[] plainText = new byte[cipherText.Length];
 			try
 			{
-				aesCnt1 = new RijndaelManaged ();
-				aesCnt1.Mode = CipherMode.CBC;
-				aesCnt1.Key = Key;
-				aesCnt1.IV = IV;
+				aes = new RijndaelManaged ();
+				aes.Mode = CipherMode.CBC;
+				aes.Key = Key;
+				aes.IV = IV;
 				// With Zeros padding nothing is stripped, so the plaintext keeps the ciphertext's
 				// length. The input is expected to be a whole number of 16-byte blocks.
-				aesCnt1.Padding = PaddingMode.Zeros;
+				aes.Padding = PaddingMode.Zeros;
 
-				decryptor11 = aesCnt1.CreateDecryptor (aesCnt1.Key, aesCnt1.IV);
-				msDecrypt1 = new MemoryStream (cipherText);
-				cs1 = new CryptoStream (msDecrypt1, decryptor11, CryptoStreamMode.Read);
-				cs1.Read (plainText, 0, cipherText.Length);
+				decryptor = aes.CreateDecryptor (aes.Key, aes.IV);
+				msDecrypt = new MemoryStream (cipherText);
+				cs = new CryptoStream (msDecrypt, decryptor, CryptoStreamMode.Read);
+				cs.Read (plainText, 0, cipherText.Length);
 			}
 			finally 
 			{
-				if (cs1 != null)
+				if (cs != null)
 				{
-					cs1.Close ();
+					cs.Close ();
 				}
 
-				if (msDecrypt1 != null)
+				if (msDecrypt != null)
 				{
-					msDecrypt1.Close ();
+					msDecrypt.Close ();
 				}
 
-				if (aesCnt1 != null)
+				if (aes != null)
 				{
-					aesCnt1.Clear ();
+					aes.Clear ();
 				}
 			}
 			return plainText;
