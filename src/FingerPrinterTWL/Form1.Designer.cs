@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System.IO;
 using System.Reflection;
 
@@ -44,7 +43,7 @@ namespace FingerPrinterTWL
 
         //==================================================
         //ファイナライザ
-        override protected void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing)
+        override protected void Dispose(Boolean disposing)
         {
             if (disposing)
             {
@@ -82,11 +81,7 @@ namespace FingerPrinterTWL
             this.destruct();
             if (this.components != null)
             {
-                System.ComponentModel.IContainer ic = this.components;
-                if (ic != null)
-                {
-                    ic.Dispose();
-                }
+                this.components.Dispose();
             }
         }
 
@@ -321,7 +316,6 @@ namespace FingerPrinterTWL
         unsafe private void construct()
         {
             String exampleStr = null;
-            rh = null;
             //Global
             rh = (ROM_Header *)Module1.@new(16384);
             Module1.memset(rh, 0, 16384);
@@ -359,7 +353,6 @@ namespace FingerPrinterTWL
         }
 
         //==================================================
-        [return: MarshalAs(UnmanagedType.U1)]
         private Boolean isFingerprint()
         {
             int i;
@@ -429,7 +422,6 @@ namespace FingerPrinterTWL
         private void procOpenRomButton()
         {
             String srcpath;
-            Exception exc = null;
 
             try
             {
@@ -450,9 +442,8 @@ namespace FingerPrinterTWL
             }
             catch (Exception e)
             {
-                exc = e;
                 tboxFile.Text = "";
-                errMsg(exc.Message);
+                errMsg(e.Message);
             }
         }
 
@@ -463,7 +454,6 @@ namespace FingerPrinterTWL
             String dstpath;
             String filter = null;
             String defExt = null;
-            Exception exc = null;
             String defName = null;
             String srcpath;
 
@@ -478,8 +468,6 @@ namespace FingerPrinterTWL
                     throw new Exception("Cannot make TAD file from the software intended for Game Card.");
 
                 //Saveダイアログ表示
-                filter = null;
-                defExt = null;
                 if (rTad.Checked)
                 {
                     filter = "rom format (*.tad)|*.tad|All files (*.*)|*.*";
@@ -504,8 +492,7 @@ namespace FingerPrinterTWL
             }
             catch (Exception e)
             {
-                exc = e;
-                errMsg(exc.Message);
+                errMsg(e.Message);
             }
         }
 
@@ -513,8 +500,6 @@ namespace FingerPrinterTWL
         //ドラッグ＆ドロップ
         private void procDragDrop(String rompath)
         {
-            Exception exc = null;
-
             try
             {
                 //ファイル読み込み
@@ -530,9 +515,8 @@ namespace FingerPrinterTWL
             }
             catch (Exception e)
             {
-                exc = e;
                 tboxFile.Text = "";
-                errMsg(exc.Message);
+                errMsg(e.Message);
             }
         }
 
@@ -540,7 +524,6 @@ namespace FingerPrinterTWL
         //Aboutが押された
         private void procAboutButton()
         {
-            Exception exc = null;
             FormAbout about = null;
 
             try
@@ -550,16 +533,14 @@ namespace FingerPrinterTWL
             }
             catch (Exception e)
             {
-                exc = e;
-                errMsg(exc.Message);
+                errMsg(e.Message);
             }
         }
 
         //==================================================
         private void sucMsg(String fmt, params String[] args)
         {
-            String msg = null;
-            msg = String.Format(fmt, args);
+            String msg = String.Format(fmt, args);
             System.Windows.Forms.MessageBox.Show(msg, "SUCCESS", System.Windows.Forms.MessageBoxButtons.OK);
         }
 
@@ -597,7 +578,6 @@ namespace FingerPrinterTWL
             String rompath;
             string[] fileList = null;
 
-            rompath = null;
             fileList = (string[])e.Data.GetData(DataFormats.FileDrop, false);
             rompath = fileList[0];
             procDragDrop(rompath);

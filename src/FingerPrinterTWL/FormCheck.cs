@@ -26,9 +26,7 @@ namespace FingerPrinterTWL
         public unsafe void displayFingerprint(Byte *fingerprint)
         {
             int i;
-            Byte[] FP = null;
-
-            FP = new Byte[32];
+            Byte[] FP = new Byte[32];
             for (i = 0; i < 32; i++)
             {
                 FP[i] = *(fingerprint + i);
